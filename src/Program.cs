@@ -21,8 +21,9 @@ namespace zalrovia.SqlCopy.Console1.App
 
         static void Main(string[] args)
         {
-            // Exit codes: 0 when nothing failed, -1 after any table or finishing-step error, -3
-            // for argument errors, -4 when no file name is given, -5 when the file does not exist.
+            // Exit codes: 0 when nothing failed, -1 after any table or finishing-step error, -2
+            // after a preparing-step error, -3 for argument errors, -4 when no file name is given,
+            // -5 when the file does not exist.
             int exit = 0;
 
             // The default parser writes its own error and help text to the console.
@@ -48,9 +49,7 @@ namespace zalrovia.SqlCopy.Console1.App
                             catch (Exception ex)
                             {
                                 cObj.PreCopyStatus = ex.Message;
-                                // Returning here skips Environment.Exit, so the process ends with
-                                // code 0 and no table is copied or finished.
-                                return;
+                                Environment.Exit(-2);
                             }
 
                             // Each table has its own try, so one failure does not stop the rest.

@@ -1,0 +1,9 @@
+namespace zalrovia.SqlCopy.Objects
+{
+    public enum CopyStatusEnum
+    {
+        None,
+        Success,
+        Error
+    }
+}
